@@ -48,16 +48,14 @@ namespace OrderElicitation {
 
 
             
-            // The collator is built once and kept in a static field, so the vendor and service
-            // elicitors are reused across calls.
-            if (coll == null) {    
-                VendorElicitor ve = new VendorElicitor();
-                ServiceTypeElicitor se = new ServiceTypeElicitor();
-                OrderElicitor[] elicitors = new OrderElicitor[2];
-                elicitors[0] = ve;
-                elicitors[1] = se;
-                coll = new ElicitationCollator(elicitors);
-            }
+            // The collator is built at each call with the elicitors that this data file's
+            // parameters switch on.
+            ArrayList elicitors = new ArrayList();
+            if (doVendorElicitor)
+                elicitors.Add(new VendorElicitor());
+            if (doServiceElicitor)
+                elicitors.Add(new ServiceTypeElicitor());
+            coll = new ElicitationCollator((OrderElicitor[]) elicitors.ToArray(typeof(OrderElicitor)));
 
             VendorsInfo vi = new DataModelAdapter.VendorsManagerAdapter(dAdapt);
             XmlDocument qDoc = coll.getQuestions(vi,numberQuestions);
@@ -326,8 +324,9 @@ namespace OrderElicitation {
         private ArrayList serviceTypes = new ArrayList();
         
         /// <summary>
-        /// Collects the item type and service from each service answer's spans but writes nothing
-        /// back. Every "q" must contain an "a" element, or the cast of a null item throws.
+        /// Records each service answer (YES, NO, SOMETIMES or UNKNOWN) for the item type and
+        /// service in its spans; a blank answer records nothing. Every "q" must contain an "a"
+        /// element, or the cast of a null item throws.
         /// </summary>
         public void interpretAnswers(XmlDocument d, VendorsInfo vi) {
             ItemTypeInfo iti = (ItemTypeInfo)vi;
@@ -349,7 +348,9 @@ namespace OrderElicitation {
                         if (el.GetAttribute("class").Equals(SERVICE_CLASS))
                             service = el.InnerText;
                     }
-
+                    string value = answer.InnerText.Trim();
+                    if (!value.Equals(""))
+                        iti.supportsService(itemType,service,(YesNoMaybeSometimesUnknown)Enum.Parse(typeof(YesNoMaybeSometimesUnknown),value,true));
                 }
             }
         }

@@ -531,8 +531,17 @@ private XmlElement generateNewVendorQuestion(string[] items, double cost, double
 			q.AppendChild(doc.CreateProcessingInstruction("N",""+doc.DocumentElement.ChildNodes.Count));
 		}
 
+		/// <summary>
+		/// The arguments are the data file and the question file.
+		/// </summary>
+		[STAThread]
 		public static void Main(string[] args)
 		{
+			if(args.Length < 2) {
+				Console.WriteLine("Usage: OrderElicitation <data file> <question file>");
+				return;
+			}
+			OrderElicitationUtils.runVendorElicitor(new SpaceTime.DataModel.SpaceTimeDataAdapterImpl(args[0]),args[1]);
 		}
 	}
 }

@@ -125,6 +125,17 @@ namespace OrderElicitation
         string serviceAt(int i);
     }
 
+    public interface CertainPlfInfo
+    {
+        double getX(int ix);
+        double getY(int ix);
+        double getYatX(double x);
+        int Size
+        {
+            get;
+        }
+    }
+
     public interface ResourceFunctionInfo
     {
         CertainPlfInfo ScorePlf
