@@ -41,12 +41,13 @@ namespace OrderElicitation
 					}
 					string questionType = "";
 					// A question with no spans is the missing-vendors question, where each answer
-					// element holds one vendor name.
+					// element holds one vendor name; empty and known names are skipped.
 					if(qL.Count == 0) { // This is a new vendors question
 						questionType = "new vendor only";
 						foreach(XmlElement newVendorLine in aL) {
 							string newVendorName = newVendorLine.InnerText.Trim();
-							vi.addVendor(newVendorName);
+							if(!newVendorName.Equals("") && vi.getVendor(newVendorName) == null)
+								vi.addVendor(newVendorName);
 						}
 					}
 					if(itemIds.Count > 0) {
@@ -58,9 +59,8 @@ namespace OrderElicitation
 							string newVendorName = "";
 							VendorInfo currentVendor = null;
 
-							// Answers pair up with itemIds by order: i moves on only when a cost
-							// is recorded, so a blank cost or blank vendor name leaves the next
-							// cost matched to the same item.
+							// Answers pair up with itemIds by order: i moves on at every cost
+							// answer, recorded or left blank.
 							foreach(XmlElement item in aL) {
 								if(item.GetAttribute("answerTypeRef").Equals("fixedItem")) {
 								} else if(item.GetAttribute("answerTypeRef").Equals("freetext")) {
@@ -79,11 +79,11 @@ namespace OrderElicitation
 											string itemId = (string)itemIds[i];
 											ResourceItemInfo item2 = vi.getResourceItem(itemId);
 											currentVendor.addItem(item2,costString);
-											i++;
 										} catch (NullReferenceException e) {
 											Console.Error.WriteLine(e);
 										}
 									}
+									i++;
 
 								}
 							}
@@ -91,8 +91,8 @@ namespace OrderElicitation
 						} else { // This is a known-vendor, known-items question;
 							questionType = "known vendor, known item";
 							if(itemIds.Count == 1) {
-								// With one item the first answer element is taken as the cost.
-								string costString = firstAnswerElement.InnerText.Trim();
+								// With one item the last answer element is its cost.
+								string costString = aL.Item(aL.Count-1).InnerText.Trim();
 								if(!costString.Equals(""))
 									vi.setCost(vendorId,(string)itemIds[0],costString);
 							} else { // path used in vendor addition question and vendor addition batches
@@ -280,8 +280,13 @@ namespace OrderElicitation
 							indefiniteItems.Add(item);
 					}
 					if(indefiniteItems.Count > 0) {
-						addQuestion(generateIndefiniteQuestion(indefiniteItems,v,serviceScore, doc),0,doc,levels);
-						previousQuestionAdded = 1;
+						// No question is made for maxSentenceList items or more; the availability
+						// batches ask about them.
+						XmlElement indefiniteQuestion = generateIndefiniteQuestion(indefiniteItems,v,serviceScore, doc);
+						if(indefiniteQuestion != null) {
+							addQuestion(indefiniteQuestion,0,doc,levels);
+							previousQuestionAdded = 1;
+						}
 					}
 				}
 				if(!vi.hasCompleteVendorList()) {
@@ -344,10 +349,12 @@ namespace OrderElicitation
 				t.AppendChild(doc.CreateTextNode("offers these item(s)."));
 
 				OrderElicitationUtils.appendItemDisplay((ResourceItemInfo)indefiniteItems[0],t,doc);
+				appendItemCostAnswers((ResourceItemInfo)indefiniteItems[0],q,doc);
 				
 				for (int i = 1; i < indefiniteItems.Count; i++) {
 					ResourceItemInfo item = (ResourceItemInfo)indefiniteItems[i];
 					OrderElicitationUtils.appendItemDisplay(item,t,doc);
+					appendItemCostAnswers(item,q,doc);
 				}
 				t.AppendChild(doc.CreateTextNode("."));
 				q.SetAttribute("score",score.ToString());
@@ -381,6 +388,7 @@ namespace OrderElicitation
 			for (int i = 0; (i < itemLength) && ((i+itemOffset)<indefiniteItems.Count); i++) {
 				ResourceItemInfo item = (ResourceItemInfo)indefiniteItems[i+itemOffset];
 				OrderElicitationUtils.appendItemDisplay(item,t,doc);
+				appendItemCostAnswers(item,q,doc);
 			}
 
 			q.SetAttribute("score",score.ToString());
@@ -409,19 +417,24 @@ namespace OrderElicitation
 				OrderElicitationUtils.appendNewLine(t);
 				OrderElicitationUtils.appendBullet(t);
 				OrderElicitationUtils.appendItemDisplay(item,t,doc);
-
-				XmlElement fi = doc.CreateElement("a");
-				fi.SetAttribute("answerTypeRef","fixedItem");
-				fi.SetAttribute("label","Item Name");
-				fi.AppendChild(doc.CreateTextNode(item.Name));
-				q.AppendChild(fi);
-				fi = doc.CreateElement("a");
-				fi.SetAttribute("answerTypeRef","cost");
-				q.AppendChild(fi);
-				
+				appendItemCostAnswers(item,q,doc);
 			}
 			q.SetAttribute("score",score.ToString());
 			return q;
+		}
+
+		/// <summary>
+		/// The answer pair of one item: its name (fixedItem), then its cost.
+		/// </summary>
+		private void appendItemCostAnswers(ResourceItemInfo item, XmlElement q, XmlDocument doc) {
+			XmlElement fi = doc.CreateElement("a");
+			fi.SetAttribute("answerTypeRef","fixedItem");
+			fi.SetAttribute("label","Item Name");
+			fi.AppendChild(doc.CreateTextNode(item.Name));
+			q.AppendChild(fi);
+			fi = doc.CreateElement("a");
+			fi.SetAttribute("answerTypeRef","cost");
+			q.AppendChild(fi);
 		}
 		
 private XmlElement generateNewVendorQuestion(string[] items, double cost, double score, VendorsInfo vi, XmlDocument doc, int itemOffset, int itemLength) {
