@@ -55,7 +55,7 @@ namespace OrderElicitation {
                 elicitors.Add(new VendorElicitor());
             if (doServiceElicitor)
                 elicitors.Add(new ServiceTypeElicitor());
-            coll = new ElicitationCollator((OrderElicitor[]) elicitors.ToArray(typeof(OrderElicitor)));
+            OrderElicitor coll = new ElicitationCollator((OrderElicitor[]) elicitors.ToArray(typeof(OrderElicitor)));
 
             VendorsInfo vi = new DataModelAdapter.VendorsManagerAdapter(dAdapt);
             XmlDocument qDoc = coll.getQuestions(vi,numberQuestions);
@@ -219,9 +219,7 @@ namespace OrderElicitation {
             el.AppendChild(el.OwnerDocument.CreateTextNode("-- "));    
         }
 
-        
-        private static OrderElicitor coll = null;
-        
+
     }
 
     /// <summary>
