@@ -37,7 +37,7 @@ namespace OrderElicitation
 			}
 			
 		}
-		private ArrayList childTypes;
+		private ArrayList childTypes = new ArrayList();
 		public ArrayList ChildTypes
 		{
 			get

@@ -107,8 +107,8 @@ namespace OrderElicitation
 		}
 
 		/// <summary>
-		/// Keeps the first point and each point where the slope changes; the input needs at least
-		/// two points.
+		/// Keeps the first point, each point where the slope changes and the last point; the input
+		/// needs at least two points.
 		/// </summary>
 		private static CertainPlfInfo unifySegments(CertainPlfInfo inputFn) {
 
@@ -126,6 +126,7 @@ namespace OrderElicitation
 					previousDelta = delta;
 				}
 			}
+			outputFn.addPoint(inputFn.getX(inputFn.Size-1),inputFn.getY(inputFn.Size-1));
 
 			return outputFn;
 		}

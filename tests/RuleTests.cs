@@ -33,6 +33,8 @@ namespace OrderElicitation.Tests {
             Assert.Equal(0.3, feed.ScorePlf.getYatX(2), 9);
             Assert.Equal(0.8, feed.ScorePlf.getYatX(6), 9);
             Assert.Equal(1, feed.ScorePlf.getYatX(12), 9);
+            // the merged curve runs to the sum of the functions' upper ends, 10 + 8
+            Assert.Equal(18, feed.ScorePlf.getX(feed.ScorePlf.Size - 1));
             Assert.Equal("winter", feed.EventId);
             Assert.Equal(4500, feed.CostPlf.getYatX(10));
             Assert.Equal(1, ((ResourceFunctionInfo) rfs["shelter"]).ScorePlf.getYatX(5));
