@@ -443,7 +443,6 @@ namespace OrderElicitation {
 
                             double oldScore = (double)qScore[nextQ];
                             double foodUnits = maxFoodUnits*lowestCost;
-                            double efficiency = maxScore;
                             double foodUnitScore = vi.CostFunction.getYatX(foodUnits);
                             // The delta is the cost-curve value at the current best total cost
                             // minus the value at this item's cost for the same units. For example,

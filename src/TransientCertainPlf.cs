@@ -44,8 +44,7 @@ namespace OrderElicitation
 				double y2 = getY(i);
 				double slope = (y2-y1)/(x2-x1);
 				double intercept = y1-slope*x1;
-				double returnValue = slope*x+intercept;
-				return returnValue;
+				return slope*x+intercept;
 			}
 		}
 

@@ -39,11 +39,9 @@ namespace OrderElicitation
 						if(item.GetAttribute("class").Equals("vendor_id"))
 							vendorId = item.GetAttribute("value");
 					}
-					string questionType = "";
 					// A question with no spans is the missing-vendors question, where each answer
 					// element holds one vendor name; empty and known names are skipped.
 					if(qL.Count == 0) { // This is a new vendors question
-						questionType = "new vendor only";
 						foreach(XmlElement newVendorLine in aL) {
 							string newVendorName = newVendorLine.InnerText.Trim();
 							if(!newVendorName.Equals("") && vi.getVendor(newVendorName) == null)
@@ -54,7 +52,6 @@ namespace OrderElicitation
 						// Item ids with no vendor id mark a new-vendor question whose answers
 						// repeat fixedItem, freetext (vendor name), cost for each item.
 						if(vendorId.Equals("")) { // This is a new-vendor, known-items question;
-							questionType = "new vendor, known item";
 							int i = 0;
 							string newVendorName = "";
 							VendorInfo currentVendor = null;
@@ -89,7 +86,6 @@ namespace OrderElicitation
 							}
 
 						} else { // This is a known-vendor, known-items question;
-							questionType = "known vendor, known item";
 							if(itemIds.Count == 1) {
 								// With one item the last answer element is its cost.
 								string costString = aL.Item(aL.Count-1).InnerText.Trim();
@@ -139,7 +135,6 @@ namespace OrderElicitation
 				double maxPenalty = Double.MinValue;
 				int numIncrements = (int) scoreFn.getX(scoreFn.Size-1);
 				for(int i = 0; i < numIncrements; i++) {
-					double priorityIncrement = scoreFn.getYatX(i);
 					double serviceCost = costFn.getYatX(i);
 					double costPenalty = VendorsInfoUtils.getCostPenalty(vi,serviceCost);
 
@@ -440,7 +435,6 @@ namespace OrderElicitation
 private XmlElement generateNewVendorQuestion(string[] items, double cost, double score, VendorsInfo vi, XmlDocument doc, int itemOffset, int itemLength) {
 			XmlElement q = OrderElicitationUtils.initialQuestionElement(doc);
 			XmlElement t = OrderElicitationUtils.getQuestionText(q);
-			bool nonMatchingCosts = false;
 
 			t.AppendChild(doc.CreateTextNode("Find out whether any vendor, "));
 			t.AppendChild(doc.CreateTextNode("who is not already in the vendor optimizer's database, "));
@@ -455,7 +449,6 @@ private XmlElement generateNewVendorQuestion(string[] items, double cost, double
 				double newCost = vi.getLowestCost(items[i]);
 				if(newCost == cost)
 					continue;
-				nonMatchingCosts = true;
 		       		// The unit text comes from the last item whose lowest cost differs from cost;
 		       		// if all match it stays "hour".
 		       		if(item.CostType == 0) deltaTypeString = "unit per hour";
@@ -464,7 +457,7 @@ private XmlElement generateNewVendorQuestion(string[] items, double cost, double
 
 
 			// cost is taken as cents: 1250 becomes 12.5, padded below to "12.50".
-			double costInDollars = ((double) cost)/100;
+			double costInDollars = cost/100;
 			string dollarString = costInDollars.ToString();
 			
 			if (dollarString.IndexOf(".") != -1 && dollarString[dollarString.Length-2]=='.')

@@ -117,7 +117,6 @@ namespace OrderElicitation
 			outputFn.addPoint(inputFn.getX(0),inputFn.getY(0));
 			
 			double previousDelta = inputFn.getY(1) - inputFn.getY(0);
-			int previousIndex = (int) inputFn.getX(0);
 			
 			for(int i = 0; i < inputFn.Size-1; i++) {
 				double delta = inputFn.getY(i+1)-inputFn.getY(i);
@@ -132,8 +131,7 @@ namespace OrderElicitation
 		}
 
 		private static ResourceFunctionInfo replaceScoreFn(ResourceFunctionInfo oldRFn, CertainPlfInfo newScore) {
-			ResourceFunctionInfo newRFn = new TransientResourceFunction(oldRFn.EventId,oldRFn.Service,newScore,oldRFn.CostPlf);
-			return newRFn;
+			return new TransientResourceFunction(oldRFn.EventId,oldRFn.Service,newScore,oldRFn.CostPlf);
 		}
 
 		/// <summary>

@@ -142,12 +142,10 @@ namespace OrderElicitation.DataModelAdapter {
         private string startingCost = "0";
         public VendorsManagerAdapter(SpaceTimeDataAdapter dAdapt) {
             this.vm = dAdapt.GetVendorsManager();
-            CertainPlf costPlf = vm.GetCostFunction();
             // The starting cost is read once, here, from the "totalInitialCost" property of the
             // node with id "grass". Later changes to that node are not seen by StartingCost or
             // TotalInitialCost.
             this.startingCost = dAdapt.GetNodeById("grass").GetProperty("totalInitialCost").MoneyValue.ToString();
-            double wt = vm.GetCostFunctionWeight();
             // This must run last, because the FixedItemTypeInfo receives this partly built
             // adapter.
             this.iti = new XmlAdapter.FixedItemTypeInfo(this);
