@@ -48,7 +48,7 @@ namespace OrderElicitation
 		}
 		
 		
-		/// <summary> Creates a new ResourceType.
+		/// <summary> Creates a new ItemType.
 		/// </summary>
 		/// <parameter> name  
 		/// </parameter>

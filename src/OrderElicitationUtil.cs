@@ -63,10 +63,10 @@ namespace OrderElicitation {
             // The file is saved before the form opens and again after the form closes, so the file
             // on disk holds the answered questions that interpretAnswers reads from qDoc.
             if (qDoc.DocumentElement.GetElementsByTagName("q").Count > 0) { // Don't call the GUI if there are no questions.
-                ServiceTypeElicitorGUI strg = new ServiceTypeElicitorGUI();
+                ServiceTypeElicitorGUI gui = new ServiceTypeElicitorGUI();
                 qDoc.Save(outputFile);
-                strg.load(qDoc);
-                Application.Run(strg);
+                gui.load(qDoc);
+                Application.Run(gui);
             } else MessageBox.Show("No questions at this time");
 
             qDoc.Save(outputFile);
@@ -442,12 +442,12 @@ namespace OrderElicitation {
                             nextQ = (XmlElement)qCache[nextQ.InnerText];
 
                             double oldScore = (double)qScore[nextQ];
-                            double foodUnits = maxFoodUnits*lowestCost;
-                            double foodUnitScore = vi.CostFunction.getYatX(foodUnits);
+                            double itemTotalCost = maxFoodUnits*lowestCost;
+                            double itemCostScore = vi.CostFunction.getYatX(itemTotalCost);
                             // The delta is the cost-curve value at the current best total cost
                             // minus the value at this item's cost for the same units. For example,
                             // 10 units at 4 against 10 units at 3 compares f(40) with f(30).
-                            double delta = (scoreToBeat - foodUnitScore ) ;
+                            double delta = scoreToBeat - itemCostScore;
 
 
 

@@ -256,11 +256,11 @@ namespace OrderElicitation
 				Array.Sort(itemIds);
 				Array.Sort(vendorIds);
 				foreach(string itemId in itemIds) {
-					ResourceItemInfo tirs = vi.getResourceItem(itemId);
+					ResourceItemInfo item = vi.getResourceItem(itemId);
 					foreach(string vendorId in vendorIds) {
 						VendorInfo v = vi.getVendor(vendorId);
 						if(vi.getCost(vendorId,itemId).Equals("unknown")) {
-							addQuestion(generateUnknownQuestion(tirs,v,serviceScore, doc),0,doc,levels);
+							addQuestion(generateUnknownQuestion(item,v,serviceScore, doc),0,doc,levels);
 							previousQuestionAdded = 1;
 						}
 					}

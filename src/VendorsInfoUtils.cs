@@ -33,9 +33,7 @@ namespace OrderElicitation
 					ResourceFunctionInfo rfi = (ResourceFunctionInfo) functionInstanceList[i];
 					CertainPlfInfo cfi = rfi.ScorePlf;
 					
-					// We compute the convex hull of the points in the given PLF
-					// additions have to be added to segment breaks...
-					TransientCertainPlf convexHull = new TransientCertainPlf();
+					TransientCertainPlf runningMax = new TransientCertainPlf();
 					// Only points where the score sets a new maximum are kept, giving a
 					// running-maximum curve from 0 to the last x.
 					double maxScore = Double.MinValue;
@@ -45,10 +43,10 @@ namespace OrderElicitation
 						double newMax = cfi.getYatX(j);
 						if (maxScore < newMax) {
 							maxScore = newMax;
-							convexHull.addPoint(j,newMax);
+							runningMax.addPoint(j,newMax);
 						}
 					}
-					newResourceFunctions.Add(replaceScoreFn(rfi,convexHull));
+					newResourceFunctions.Add(replaceScoreFn(rfi,runningMax));
 				}
 
 				bool done = false;
@@ -63,7 +61,7 @@ namespace OrderElicitation
 					int newIx = -1;
 					double bestY = -1;
 					double maxDelta = Double.MinValue;
-					int bestCurrentX = -1;
+					int bestFunction = -1;
 					done = true;
 					for(int i = 0; i < newResourceFunctions.Count; i++) {
 						CertainPlfInfo score = ((ResourceFunctionInfo) newResourceFunctions[i]).ScorePlf;
@@ -78,7 +76,7 @@ namespace OrderElicitation
 
 						if (delta > maxDelta) {
 							maxDelta = delta;
-							bestCurrentX = i;
+							bestFunction = i;
 							newIx = index+1;
 							if (outputPlf.Size == 0)
 								bestY = score.getYatX(index) + delta;
@@ -87,11 +85,11 @@ namespace OrderElicitation
 						}
 					}
 					// no new rfi has changed
-					if(bestCurrentX == -1) {
+					if(bestFunction == -1) {
 						done = true;
 						continue;
 					}
-					currentIndexes[bestCurrentX] = newIx;
+					currentIndexes[bestFunction] = newIx;
 
 					outputX = outputX + 1;
 					bestY = Math.Min(1,bestY);
