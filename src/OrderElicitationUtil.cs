@@ -407,9 +407,6 @@ namespace OrderElicitation {
                     }
                 }
 
-                // food units fixed (to maximize efficiency), what's the max score?
-                double maxScore = plfScore.getYatX(maxFoodUnits);
-
                 // calculate the total cost this service would incur to provide maxFoodUnits
                 double totalCost = maxFoodUnits*lowestSvcUnitCost;
                 double scoreToBeat = vi.CostFunction.getYatX(totalCost);
